@@ -1,0 +1,67 @@
+using AlmeNia.Debug;
+using AlmeNia.OnAir.Library.Scanners;
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.Windows;
+
+namespace AlmeNia.OnAir.Library.Optimizers.Models
+{
+    public class RunningAppsModel
+    {
+        string[] AppsToExclude = new string[]
+        {
+            "onair.exe",
+            "applicationframehost.exe"
+
+        };
+
+        public RunningAppsModel()
+        {
+        }
+
+        public void GetRunningProgramsWithExclusions(ObservableCollection<AppRecord> exlusionsProcs,
+            ObservableCollection<string> procsExcluded)
+        {
+
+            if (exlusionsProcs.Count > 0)
+            {
+                exlusionsProcs.Clear();
+            }
+
+            var procsModel = new ProcsModel();
+            var queryProcs = procsModel.QueryProcsProcess();
+
+            foreach (var proc in queryProcs)
+            {    
+                var procLower = proc.ProcessName.ToLower();
+                if (AppsToExclude.Contains(procLower) || DawModel.DefaultDawProcs.Contains(procLower))
+                {
+                    continue;
+                }        
+
+                var boolResult = procsExcluded.FirstOrDefault(x => x.Equals(procLower)) != null;
+
+                exlusionsProcs.Add(new AppRecord()
+                {
+                    FriendlyName = string.IsNullOrEmpty(proc.FriendlyName) ? procLower : proc.FriendlyName,
+                    ProcName = procLower,
+                    IsChecked = boolResult
+                });
+            }
+
+            MySort(exlusionsProcs);
+        }
+
+        public static void MySort(ObservableCollection<AppRecord> observableCollection)
+        {
+            List<AppRecord> sortedList = observableCollection.OrderBy(x => x.ProcName).ToList();
+            observableCollection.Clear();
+            foreach (AppRecord r in sortedList)
+            {
+                observableCollection.Add(r);
+            }
+        }      
+    }
+}

@@ -1,0 +1,8 @@
+namespace AlmeNia.OnAir.Library
+{
+    public enum PROCESSINFOCLASS
+    {
+        ProcessBasicInformation,
+        ProcessWow64Information = 26
+    }
+}
