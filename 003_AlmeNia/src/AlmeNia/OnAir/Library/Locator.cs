@@ -1,4 +1,3 @@
-using AlmeNia.OnAir.Library.Data;
 using AlmeNia.OnAir.Library.Persist;
 using AlmeNia.OnAir.Library.Rpc;
 using CommonServiceLocator;

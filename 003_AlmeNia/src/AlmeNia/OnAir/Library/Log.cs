@@ -4,7 +4,6 @@ using System;
 using Microsoft.Toolkit.Uwp.Notifications;
 using System.Windows;
 using GalaSoft.MvvmLight.Messaging;
-using AlmeNia.OnAir.Library.Data;
 
 namespace AlmeNia.OnAir.Library
 {

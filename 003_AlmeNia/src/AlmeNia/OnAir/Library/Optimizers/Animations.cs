@@ -1,4 +1,3 @@
-using AlmeNia.OnAir.Library.Components;
 using AlmeNia.OnAir.Library.Properties;
 using Microsoft.Win32;
 using System;
@@ -156,7 +155,7 @@ namespace AlmeNia.OnAir.Library.Optimizers {
                         previousMinMaxValue = oval.ToString();
                     }
                     else {
-                        previousMinMaxValue = ON_OFF;
+                        previousMinMaxValue = ON_STR;
                     }
                      rmmkey.SetValue(MinMaxValue, OFF_STR);
 

@@ -14,6 +14,7 @@ using System.Windows;
 
 namespace AlmeNia.OnAir.Library.Optimizers
 {
+    [OptimizerItem(OptCategory.Services, true, false)]
     public class CloseServices : OptItem
     {
         private ObservableCollection<ServiceRecord> records;
@@ -259,17 +260,18 @@ namespace AlmeNia.OnAir.Library.Optimizers
         public override bool RestoreCrash()
         {
             var rc = false;
-            var input = Persistence.ReadPrefixSettings(Name);
+            var input = Persistence.ReadEntries(Name);
             if (input != null)
             {
                 foreach (var svcName in input)
                 {
-                    var rec = ServicesList.FirstOrDefault(x=> x.Name.Equals(svcName));
+                    var rec = ServicesList.FirstOrDefault(x=> x.ServiceName.Equals(svcName));
                     if (rec != null)
                     {
                         disableList.Add(rec, rec.SvcController.Status);
                     }
                 }
+                nonEssentialServicesRunning = false;
                 rc = true;
             }
             return rc;

@@ -2,6 +2,7 @@ using AlmeNia.OnAir.Library.Optimizers;
 
 namespace AlmeNia.OnAir.Library.Optimizers
 {
+    [OptimizerItem(OptCategory.Actions, true, false)]
     public class EmptyRecycleBin : OptItem
     {
         public EmptyRecycleBin()

@@ -3,6 +3,7 @@ using System.Threading.Tasks;
 
 namespace AlmeNia.OnAir.Library.Optimizers
 {
+    [OptimizerItem(OptCategory.Actions, true, false)]
     public class FastBoot : OptItem
     {
         public FastBoot()

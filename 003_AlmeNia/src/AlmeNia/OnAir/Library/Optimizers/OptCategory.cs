@@ -1,8 +1,3 @@
-using AlmeNia.OnAir.Library.Optimizers.Actions;
-using AlmeNia.OnAir.Library.Optimizers.Apps;
-using AlmeNia.OnAir.Library.Optimizers.Clocks;
-using AlmeNia.OnAir.Library.Optimizers.Group;
-using AlmeNia.OnAir.Library.Optimizers.Services;
 
 namespace AlmeNia.OnAir.Library.Optimizers
 {

@@ -7,7 +7,7 @@ namespace AlmeNia.OnAir.Library.Persist
 {
     public interface Persistence
     {
-        void Init(bool inMemory);
+        void Init(bool inMemory = false);
         void Close();
         Tuple<int, String> ReadEntry(string key);
         IList<string> ReadEntries(string key);

@@ -1,4 +1,3 @@
-using AlmeNia.OnAir.Library.Scanners;
 using System.Runtime.CompilerServices;
 
 namespace AlmeNia.OnAir.Library.Optimizers.Models

@@ -1,5 +1,3 @@
-using AlmeNia.Debug;
-using AlmeNia.OnAir.Library.Scanners;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

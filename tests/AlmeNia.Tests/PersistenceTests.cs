@@ -1,0 +1,48 @@
+using System.Linq;
+using Xunit;
+
+namespace AlmeNia.Tests
+{
+    public class PersistenceTests
+    {
+        [Fact]
+        public void EntriesAreWrittenReadAndRemoved()
+        {
+            var db = Setup.Persistence;
+            var first = db.WriteEntry("PTest", "a");
+            db.WriteEntry("PTest", "b");
+            db.WriteEntry("PTest:x", "c");
+            Assert.Equal(new[] { "a", "b" }, db.ReadEntries("PTest").OrderBy(s => s));
+            Assert.Equal(first, db.ReadEntry("PTest").Item1);
+
+            Assert.Equal(1, db.RemoveEntry("PTest", "b"));
+            Assert.Equal(new[] { "a" }, db.ReadEntries("PTest"));
+            Assert.Equal(1, db.RemoveEntry(first));
+            Assert.Empty(db.ReadEntries("PTest"));
+
+            var id = db.UpsertEntry("PTest:y", "1");
+            Assert.Equal(id, db.UpsertEntry("PTest:y", "2"));
+            Assert.Equal("2", db.ReadEntry("PTest:y").Item2);
+
+            Assert.Equal(2, db.RemovePrefixEntries("PTest"));
+            Assert.Null(db.ReadEntry("PTest:x"));
+        }
+
+        [Fact]
+        public void SettingsAreUpsertedAndRemovedByPrefix()
+        {
+            var db = Setup.Persistence;
+            var id = db.UpsertSetting("STest-a", "x");
+            Assert.Equal(id, db.UpsertSetting("STest-a", "y"));
+            Assert.Equal("y", db.ReadSetting("STest-a").Item2);
+            db.WriteSetting("STest-b", "z");
+            db.WriteSetting("Other", "z");
+
+            Assert.Equal(new[] { "STest-a", "STest-b" }, db.ReadPrefixSettings("STest-").OrderBy(s => s));
+            Assert.Equal(1, db.RemoveSetting("STest-b"));
+            Assert.Equal(1, db.RemovePrefixSettings("STest-"));
+            Assert.Empty(db.ReadPrefixSettings("STest-"));
+            Assert.Equal("z", db.ReadSetting("Other").Item2);
+        }
+    }
+}
