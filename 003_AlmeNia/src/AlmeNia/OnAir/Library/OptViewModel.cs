@@ -30,7 +30,17 @@ namespace AlmeNia.OnAir.Library
 
         public OptViewModel()
         {
-            var optimizerTypes = from t in typeof(OptItem).Assembly.GetTypes()
+            Type[] types;
+            try
+            {
+                types = typeof(OptItem).Assembly.GetTypes();
+            }
+            catch (ReflectionTypeLoadException e)
+            {
+                // Without WPF (Mono), the windows can't load; the optimizers still do.
+                types = e.Types.Where(t => t != null).ToArray();
+            }
+            var optimizerTypes = from t in types
                                  let a = t.GetCustomAttribute<OptimizerItemAttribute>()
                                  where a != null && a.Enabled && a.Category != OptCategory.Group
                                  select new { Type = t, a.Category };
