@@ -1,7 +1,7 @@
 /*
  * Exposes an A5RpcService as a JSON-RPC endpoint on a named pipe, run as a Windows service.
- * OnStart starts the pipe server with its message handler attached, then builds the dispatcher
- * around the RPC object and logs the method names it lists. Each received message goes through the
+ * OnStart builds the dispatcher around the RPC object and logs the method names it lists, then
+ * starts the pipe server with its message handler attached. Each received message goes through the
  * dispatcher, and the JSON it returns is passed to the message's callback. OnStop stops the pipe
  * and flushes the log. TestStartupAndStop runs the same start and stop sequence from a console.
  */
@@ -32,9 +32,6 @@ namespace A5Service
         protected override void OnStart(string[] args)
         {
             Log.Info("A5Service OnStart");
-            pipeServer = new PipeServer(A5_PIPE_NAME);
-            pipeServer.MessageReceivedEvent += PipeServer_MessageReceivedEvent;
-            pipeServer.Start();
             _rpcService = new A5RpcService();
             string serviceName = JsonRpcServices.GetServiceName(_rpcService);
             _rpcDispatcher = new JsonRpcDispatcher(_rpcService);
@@ -42,9 +39,12 @@ namespace A5Service
             Log.Info("Registering service " + serviceName);
             Log.Info("-------");
             foreach (string d in _rpcService.SystemListMethods()) {
-                Log.Debug(d);
+                Log.Info(d);
             }
             Log.Info("-------");
+            pipeServer = new PipeServer(A5_PIPE_NAME);
+            pipeServer.MessageReceivedEvent += PipeServer_MessageReceivedEvent;
+            pipeServer.Start();
 
 
         }
@@ -52,8 +52,7 @@ namespace A5Service
         private void PipeServer_MessageReceivedEvent(object sender, MessageReceivedEventArgs e)
         {
             Log.Debug("Rcv:" + e.Message);
-            // The pipe server is started before the dispatcher is assigned, so a message arriving
-            // in between is dropped without a reply.
+            // The dispatcher is built before the pipe server starts, so every message gets a reply.
             if (_rpcDispatcher!=null) {
                 string response = _rpcDispatcher.Process(e.Message);
                 // Without a callback the request still runs through the dispatcher, but no reply

@@ -14,7 +14,7 @@ namespace AlmeNia.Tests
         /// </summary>
         internal static OptViewModel Join(params string[] switchedOn)
         {
-            var db = Setup.Persistence;
+            _ = Setup.Client;
             var optvm = Locator.OptViewModel;
             optvm.Optimizer = new OnAirOptimizer(optvm, false);
             foreach (var item in optvm.ListOptimizers)
@@ -64,8 +64,11 @@ namespace AlmeNia.Tests
         [Fact]
         public void StateLeftActiveIsRestoredAndUndoneByTheNextStop()
         {
-            var optvm = Join("CloseServices");
+            var optvm = Join("CloseServices", "FastBoot");
             var db = Setup.Persistence;
+            // What a run that crashed while active left behind.
+            Assert.True(Locator.A5ClientService.ActivateFastBoot().Result);
+            db.WriteEntry("FastBoot", string.Empty);
             db.WriteEntry("CloseServices", "Spooler");
             db.UpsertSetting("OnOff", "True");
 
@@ -77,6 +80,8 @@ namespace AlmeNia.Tests
             optvm.StartOptimizerCommand.Execute(null);
             Assert.True(optvm.Optimizer.WaitForEvent(30000));
             Assert.Empty(db.ReadEntries("CloseServices"));
+            Assert.Null(db.ReadEntry("FastBoot"));
+            Assert.Equal(1, ServiceTests.Hiberboot());
             Assert.Equal("False", db.ReadSetting("OnOff").Item2);
         }
 
