@@ -58,6 +58,7 @@ namespace AlmeNia.OnAir
         private readonly Persistence persistence;
 
         private ManagementEventWatcher startWatch;
+        private ManagementEventWatcher? stopWatch;
 
         /// <summary>
         /// Argument strings attached to toast buttons; OnActivated compares the returned argument
@@ -156,9 +157,9 @@ namespace AlmeNia.OnAir
             // Set up icon change animation 
             animatedIcons = new List<Icon>
             {
-                Resources.a5logom,
-                Resources.a5icon1,
-                Resources.a5logo_on
+                OnAir.Properties.Resources.a5logom,
+                OnAir.Properties.Resources.a5icon1,
+                OnAir.Properties.Resources.a5logo_on
             };
 
             // Ticks every 2 seconds on the UI dispatcher; with three frames a full cycle takes 6
@@ -195,7 +196,7 @@ namespace AlmeNia.OnAir
         /// </summary>
         public void ChangeIcon(bool on)
         {
-            NotifyIcon!.ContextMenuStrip!.Items[MENU_INDEX_START_STOP].Text = on ? Resources.STOP_MENU : Resources.START_MENU;
+            NotifyIcon!.ContextMenuStrip!.Items[MENU_INDEX_START_STOP].Text = on ? OnAir.Properties.Resources.STOP_MENU : OnAir.Properties.Resources.START_MENU;
             EnableResetMenu(!on);
             if (on)
             {
@@ -205,7 +206,7 @@ namespace AlmeNia.OnAir
             else
             {
                 dispatcherTimer.Stop();
-                NotifyIcon!.Icon = Resources.a5logom;
+                NotifyIcon!.Icon = OnAir.Properties.Resources.a5logom;
 
             }
         }
@@ -255,23 +256,23 @@ namespace AlmeNia.OnAir
                 if (licMgr.IsLicenseBypass()) break;
             }
 
-            if (count > 0) optimizer.ShowToast(Resources.ACTIVATION_MSG);
+            if (count > 0) optimizer.ShowToast(OnAir.Properties.Resources.ACTIVATION_MSG);
 
             container = new System.ComponentModel.Container();
             NotifyIcon = new Forms.NotifyIcon(container)
             {
-                Icon = Resources.a5logom,
-                Text = Resources.APP_NAME,
+                Icon = OnAir.Properties.Resources.a5logom,
+                Text = OnAir.Properties.Resources.APP_NAME,
                 Visible = true
             };
 
             menuStrip = new Forms.ContextMenuStrip();
             NotifyIcon.ContextMenuStrip = menuStrip;
             // This Add order fixes the indexes used by MENU_INDEX_START_STOP and MENU_INDEX_RESET.
-            menuStrip.Items.Add(Resources.ABOUT_MENU, null, AboutMenuHandler);
-            menuStrip.Items.Add(Resources.START_MENU, null, StartMenuHandler);
-            menuStrip.Items.Add(Resources.RESET_MENU, null, ResetMenuHandler);
-            menuStrip.Items.Add(Resources.EXIT_MENU, null, ExitMenuHandler);
+            menuStrip.Items.Add(OnAir.Properties.Resources.ABOUT_MENU, null, AboutMenuHandler);
+            menuStrip.Items.Add(OnAir.Properties.Resources.START_MENU, null, StartMenuHandler);
+            menuStrip.Items.Add(OnAir.Properties.Resources.RESET_MENU, null, ResetMenuHandler);
+            menuStrip.Items.Add(OnAir.Properties.Resources.EXIT_MENU, null, ExitMenuHandler);
 
             NotifyIcon.Click += NotifyIcon_Click;
 
@@ -399,6 +400,7 @@ namespace AlmeNia.OnAir
 
             ToastNotificationManagerCompat.OnActivated -= ToastNotificationManagerCompat_OnActivated;
             startWatch.Stop();
+            stopWatch?.Stop();
             optimizer.WaitForEvent(60000);
 
             jsonRpcClient?.Stop();
@@ -424,6 +426,11 @@ namespace AlmeNia.OnAir
                 startWatch = new ManagementEventWatcher(@"\\.\root\CIMV2", queryString);
                 startWatch.EventArrived += new EventArrivedEventHandler(StartProcess_EventArrived);
                 startWatch.Start();
+
+                // Win32_ProcessStopTrace raises StopProcess_EventArrived when a process ends.
+                stopWatch = new ManagementEventWatcher(@"\\.\root\CIMV2", "SELECT * FROM Win32_ProcessStopTrace");
+                stopWatch.EventArrived += new EventArrivedEventHandler(StopProcess_EventArrived);
+                stopWatch.Start();
             }
             catch (Exception ex)
             {
@@ -455,14 +462,14 @@ namespace AlmeNia.OnAir
                     new ToastContentBuilder()
                     .SetToastDuration(ToastDuration.Short)
                     .SetToastScenario(ToastScenario.Default)
-                    .AddText(Resources.START_SO_PROMPT)
-                    .AddAttributionText(Resources.APP_NAME)
+                    .AddText(OnAir.Properties.Resources.START_SO_PROMPT)
+                    .AddAttributionText(OnAir.Properties.Resources.APP_NAME)
                     .AddButton(new ToastButton()
-                        .SetContent(Resources.YES)
+                        .SetContent(OnAir.Properties.Resources.YES)
                         .AddArgument(YES_ENABLE_OPTIMIZER)
                         .SetBackgroundActivation())
                     .AddButton(new ToastButton()
-                        .SetContent(Resources.NO)
+                        .SetContent(OnAir.Properties.Resources.NO)
                         .AddArgument(NO_ENABLE_OPTIMIZER)
                         .SetBackgroundActivation())
                     .AddButton(new ToastButton()
@@ -493,14 +500,14 @@ namespace AlmeNia.OnAir
 
                     new ToastContentBuilder()
                     .SetToastDuration(ToastDuration.Short)
-                    .AddText(Resources.STOP_ONAIR)
-                    .AddAttributionText(Resources.APP_NAME)
+                    .AddText(OnAir.Properties.Resources.STOP_ONAIR)
+                    .AddAttributionText(OnAir.Properties.Resources.APP_NAME)
                     .AddButton(new ToastButton()
-                        .SetContent(Resources.YES)
+                        .SetContent(OnAir.Properties.Resources.YES)
                         .AddArgument(YES_STOP_OPTIMIZER)
                         .SetBackgroundActivation())
                     .AddButton(new ToastButton()
-                        .SetContent(Resources.NO)
+                        .SetContent(OnAir.Properties.Resources.NO)
                         .AddArgument(NO_ENABLE_OPTIMIZER)
                         .SetBackgroundActivation())
                     .Show(tst => {
@@ -510,8 +517,8 @@ namespace AlmeNia.OnAir
             }
         }
         /// <summary>
-        /// Only the Yes-enable and Info arguments cause any action; every other argument, No
-        /// included, leaves the state as it is.
+        /// Yes-enable starts the optimizations, Yes-stop stops active ones as the Stop menu does,
+        /// and Info shows more; every other argument, No included, leaves the state as it is.
         /// </summary>
         private void ToastNotificationManagerCompat_OnActivated(ToastNotificationActivatedEventArgsCompat e)
         {
@@ -519,18 +526,28 @@ namespace AlmeNia.OnAir
             {
                 optimizer.AutomaticallyStartOptimizer();
             }
+            else if (e.Argument.Equals(YES_STOP_OPTIMIZER))
+            {
+                this.Dispatcher.Invoke(() =>
+                {
+                    if (optimizer.IsActive)
+                    {
+                        StartMenuHandler(null, EventArgs.Empty);
+                    }
+                });
+            }
             else if (e.Argument.Equals(INFO_OPTIMIZER))
             {
                 new ToastContentBuilder()
                           .SetToastDuration(ToastDuration.Short)
-                          .AddText(Resources.START_ONAIR_INFO)
-                          .AddAttributionText(Resources.APP_NAME)
+                          .AddText(OnAir.Properties.Resources.START_ONAIR_INFO)
+                          .AddAttributionText(OnAir.Properties.Resources.APP_NAME)
                           .AddButton(new ToastButton()
-                              .SetContent(Resources.YES)
+                              .SetContent(OnAir.Properties.Resources.YES)
                               .AddArgument(YES_STOP_OPTIMIZER)
                               .SetBackgroundActivation())
                           .AddButton(new ToastButton()
-                              .SetContent(Resources.NO)
+                              .SetContent(OnAir.Properties.Resources.NO)
                               .AddArgument(NO_ENABLE_OPTIMIZER)
                               .SetBackgroundActivation())
                           .Show(tst => {
