@@ -66,7 +66,7 @@ namespace AlmeNia.OnAir.Library
             }
         }
 
-        public ObservableCollection<AppRecord> ProcessExclusionsOptions { get; set; }
+        public ObservableCollection<AppRecord> ProcessExclusionsOptions { get; set; } = new ObservableCollection<AppRecord>();
 
         public ObservableCollection<string> ExclusionProcs
         {

@@ -138,6 +138,12 @@ namespace AlmeNia.OnAir.Library.Optimizers
             return true;
         }
 
+        public override void OptimizerOptionsClick(object sender, object meta)
+        {
+            var runningApps = new RunningApps(this) { Owner = (System.Windows.Window)MainWindow.GetMainWindow };
+            runningApps.ShowDialog();
+        }
+
         public override bool Activate()
         {
             var success = true;

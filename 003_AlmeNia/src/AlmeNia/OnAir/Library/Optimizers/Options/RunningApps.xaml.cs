@@ -14,14 +14,28 @@ public partial class RunningApps : Window
         InitializeComponent();
 
         model = new RunningAppsModel();
+        model.GetRunningProgramsWithExclusions(Locator.AppsViewModel.ProcessExclusionsOptions, Locator.AppsViewModel.ExclusionProcs);
 
-        DataContext = model;
+        DataContext = Locator.AppsViewModel;
 
         optItem = oi;
     }
 
     private void ButtonExclude_Click(object sender, RoutedEventArgs e)
     {
+        foreach (AppRecord r in Locator.AppsViewModel.ProcessExclusionsOptions)
+        {
+            if (r.IsChecked)
+            {
+                optItem.AddExclusionProc(r.ProcName);
+            }
+            else
+            {
+                optItem.RemoveExclusionProc(r.ProcName);
+            }
+        }
+        optItem.WriteOptions();
+        Close();
     }
 
     private void ButtonCancel_Click(object sender, RoutedEventArgs e)
@@ -44,14 +58,19 @@ public partial class RunningApps : Window
         newValue = newValue.Replace(".exe", String.Empty);
         if (!string.IsNullOrWhiteSpace(newValue))
         {
+            // Exclusions are kept as the process names that Activate compares: "name.exe".
+            string procName = newValue + ".exe";
             foreach (AppRecord r in Locator.AppsViewModel.ProcessExclusionsOptions)
             {
-                if (r.Equals(newValue))
+                if (r.ProcName.Equals(procName))
                 {
                     discarded = true; // record already exists
                     return;
                 }
             }
+            optItem.AddExclusionProc(procName);
+            optItem.WriteOptions();
+            Locator.AppsViewModel.ProcessExclusionsOptions.Add(new AppRecord { FriendlyName = procName, ProcName = procName, IsChecked = true });
         }
     }
 
