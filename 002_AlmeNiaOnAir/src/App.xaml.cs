@@ -2,11 +2,11 @@
  * Runs a single-instance tray application that links a shared view model to a notification-area
  * icon, a context menu and Windows toast notifications. The constructor waits for the Locator,
  * opens persistence and the JSON-RPC pipe client, and builds the optimizer. OnStartup then checks
- * the licence, builds the icon and menu, starts a WMI watcher for new processes, and restores an
- * active state found in persistence. StateChanged events from the view model set the menu text,
- * the reset item and a timer-driven icon animation. When a recording program starts, a toast is
- * raised, and its buttons come back through OnActivated. OnExit undoes active optimizations, then
- * stops the watcher and closes the pipe, persistence and icon in that order.
+ * the licence, builds the icon and menu, starts WMI watchers for started and stopped processes,
+ * and restores an active state found in persistence. StateChanged events from the view model set
+ * the menu text, the reset item and a timer-driven icon animation. When a recording program starts
+ * or stops, a toast is raised, and its buttons come back through OnActivated. OnExit undoes active
+ * optimizations, then stops the watchers and closes the pipe, persistence and icon in that order.
  */
 namespace AlmeNia.OnAir
 {
