@@ -19,7 +19,6 @@ namespace AlmeNia.Tests
             optvm.Optimizer = new OnAirOptimizer(optvm, false);
             foreach (var item in optvm.ListOptimizers)
             {
-                item.ReadIsOn();
                 item.IsOn = switchedOn.Contains(item.Name);
             }
             return optvm;
