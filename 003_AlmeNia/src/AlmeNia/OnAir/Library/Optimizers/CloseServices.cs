@@ -89,6 +89,19 @@ namespace AlmeNia.OnAir.Library.Optimizers
             return Persistence.UpsertSetting(DB_CLOSESERVICES_INIT, true.ToString());
         }
 
+        public void SetNonEssential(ServiceRecord rec, bool nonEssential)
+        {
+            rec.NonEssential = nonEssential;
+            if (nonEssential && !nonEssentialSvcs.Contains(rec.ServiceName))
+            {
+                nonEssentialSvcs.Add(rec.ServiceName);
+            }
+            else if (!nonEssential && nonEssentialSvcs.Remove(rec.ServiceName))
+            {
+                Persistence.RemoveSetting(MakeSettingKey(rec.ServiceName));
+            }
+        }
+
         public string MakeSettingKey(string serviceName)
         {
             return $"{Name}-{serviceName}";
@@ -150,8 +163,8 @@ namespace AlmeNia.OnAir.Library.Optimizers
             var success = true;
             if (nonEssentialServicesRunning)
             {
-                // Services from the starter non-essential list
-                var stopServices = from nes in starterNonEssentialServices
+                // Services from the non-essential list, as saved and edited in the options
+                var stopServices = from nes in nonEssentialSvcs
                                    from rec in records
                                    where nes == rec.ServiceName
                                    select rec;

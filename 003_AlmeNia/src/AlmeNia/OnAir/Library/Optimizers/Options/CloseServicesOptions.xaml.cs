@@ -51,7 +51,7 @@ public partial class CloseServicesOptions : Window
     {
         foreach (var rec in optItem.ServicesList)
         {
-            rec.NonEssential = (rec.NonEssential && !rec.TemporaryDelete) || rec.TemporaryAdd;
+            optItem.SetNonEssential(rec, (rec.NonEssential && !rec.TemporaryDelete) || rec.TemporaryAdd);
         }
         optItem.WriteOptions();
         Close();
