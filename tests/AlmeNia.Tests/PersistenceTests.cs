@@ -1,3 +1,5 @@
+using AlmeNia.OnAir.Library.Persist;
+using Microsoft.Win32;
 using System.Linq;
 using Xunit;
 
@@ -26,6 +28,20 @@ namespace AlmeNia.Tests
 
             Assert.Equal(2, db.RemovePrefixEntries("PTest"));
             Assert.Null(db.ReadEntry("PTest:x"));
+        }
+
+        [Fact]
+        public void RegistryEntriesAreWrittenAndRemoved()
+        {
+            const string key = @"Software\AlmeNia\OnAir\Optimizers\RTest";
+            var reg = new RegistryPersistence();
+            Registry.LocalMachine.DeleteSubKeyTree(@"Software\AlmeNia\OnAir\Optimizers", false);
+            Assert.Equal(1, reg.WriteEntry("RTest", "a"));
+            Assert.Equal(1, reg.WriteEntry("RTest", "b"));
+            Assert.Equal(1, reg.RemoveEntry("RTest", "a"));
+            Assert.Equal(new[] { "b" }, Registry.LocalMachine.OpenSubKey(key).GetValueNames());
+            Assert.Equal(1, reg.RemoveEntries("RTest"));
+            Assert.Null(Registry.LocalMachine.OpenSubKey(key));
         }
 
         [Fact]

@@ -64,6 +64,11 @@ namespace AlmeNia.Tests
             Assert.True(fastBoot.Deactivate());
             Assert.Equal(1, Hiberboot());
             Assert.Null(Setup.Persistence.ReadEntry("FastBoot"));
+
+            Assert.True(fastBoot.Activate());
+            Assert.True(fastBoot.ResetDefault());
+            Assert.Equal(1, Hiberboot());
+            Assert.Null(Setup.Persistence.ReadEntry("FastBoot"));
         }
 
         [Fact]
@@ -71,6 +76,10 @@ namespace AlmeNia.Tests
         {
             var response = await Setup.Client.InvokeAsync<bool>("NoSuchMethod", new object[0]);
             Assert.Equal(-32601, response.Error.Code);
+            // A reply longer than one 512-byte read is read whole, and the next reply is its own.
+            var name = "NoSuchMethod" + new string('x', 600);
+            response = await Setup.Client.InvokeAsync<bool>(name, new object[0]);
+            Assert.EndsWith(name, response.Error.Message);
             Assert.True(await Locator.A5ClientService.HelloA5("after the error"));
         }
 

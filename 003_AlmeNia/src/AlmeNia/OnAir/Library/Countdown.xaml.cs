@@ -1,7 +1,7 @@
 /*
  * A dialog that counts down from fifteen seconds, updating the bound text once a second on the UI
  * thread. It confirms with DialogResult true when time runs out, or returns false if Cancel is
- * clicked. Both paths stop the timer first.
+ * clicked. Both paths stop the timer first, and so does closing the window.
  */
 using System;
 using System.Windows;
@@ -29,6 +29,8 @@ namespace AlmeNia.OnAir.Library
             dispatcherTimer = new DispatcherTimer();
             dispatcherTimer.Interval = TimeSpan.FromSeconds(1);
             dispatcherTimer.Tick += DispatcherTimer_Tick;
+            // Closing the window any other way, its close button included, stops the timer too.
+            Closed += (s, e) => dispatcherTimer.Stop();
             dispatcherTimer.Start();
         }
         void DispatcherTimer_Tick(object sender, EventArgs e)

@@ -100,7 +100,7 @@ namespace AlmeNia.OnAir.Library.Optimizers
                     appPath = "shell:AppsFolder\\" + appPath + "!App";
                 }
 
-                var proc = new Process();
+                using var proc = new Process();
                 proc.StartInfo.FileName = appPath;
                 try
                 {

@@ -27,6 +27,7 @@ namespace AlmeNia.OnAir.Library.Optimizers
             "DPS", "MongoDB", "MSSQLSERVER", "W3SVC", "WslInstaller"
         };
         private const string DB_CLOSESERVICES_INIT = "CloseSvcsIntialized";
+        private readonly Task loading;
 
         public CloseServices()
         {
@@ -34,7 +35,7 @@ namespace AlmeNia.OnAir.Library.Optimizers
             HelpText = Properties.Resources.CLOSESVCS_HELP;
             Title = Properties.Resources.CLOSESVCS_DESC;
             ServicesList = new ObservableCollection<ServiceRecord>();
-            Task.Run(() => {
+            loading = Task.Run(() => {
                 ServicesMenu = new List<MenuItem>();
                 QueryServices();
                 if (Persistence.ReadSetting(DB_CLOSESERVICES_INIT) == null)
@@ -161,7 +162,9 @@ namespace AlmeNia.OnAir.Library.Optimizers
             var currTime = Environment.TickCount;
             var counter = 0;
             var success = true;
-            if (nonEssentialServicesRunning)
+            // The services and the saved list are loaded in the background by the constructor.
+            Task.WaitAny(loading);
+            if (!enable && nonEssentialServicesRunning)
             {
                 // Services from the non-essential list, as saved and edited in the options
                 var stopServices = from nes in nonEssentialSvcs
@@ -179,13 +182,13 @@ namespace AlmeNia.OnAir.Library.Optimizers
                             try
                             {
                                 service.SvcController.Stop();
+                                disableList.Add(service, service.SvcController.Status);
+                                Persistence.WriteEntry(Name, service.ServiceName);
                             }
                             catch (Exception)
                             {
                                 success = false;
                             }
-                            disableList.Add(service, service.SvcController.Status);
-                            Persistence.WriteEntry(Name, service.ServiceName);
                         }
                     }
                 }
@@ -210,7 +213,7 @@ namespace AlmeNia.OnAir.Library.Optimizers
                 } while (((currTime - start) < 15000) && (counter < disableList.Count));
                 nonEssentialServicesRunning = false;
             }
-            else
+            else if (enable)
             {
                 foreach (var sd in disableList)
                 {
@@ -266,6 +269,7 @@ namespace AlmeNia.OnAir.Library.Optimizers
 
         public override void OptimizerOptionsClick(object sender, object meta)
         {
+            Task.WaitAny(loading);
             var cso = new CloseServicesOptions(this) { Owner = (Window)MainWindow.GetMainWindow };
             cso.ShowDialog();
         }
@@ -273,6 +277,7 @@ namespace AlmeNia.OnAir.Library.Optimizers
         public override bool RestoreCrash()
         {
             var rc = false;
+            Task.WaitAny(loading);
             var input = Persistence.ReadEntries(Name);
             if (input != null)
             {

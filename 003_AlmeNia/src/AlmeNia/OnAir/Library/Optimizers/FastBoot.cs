@@ -57,7 +57,7 @@ namespace AlmeNia.OnAir.Library.Optimizers
                 {
                     Persistence.RemoveEntry(this);
                 }
-            });
+            }).Wait();
             return success;
         }
     }

@@ -32,9 +32,9 @@ namespace AlmeNia.OnAir.Library.Persist {
         public int WriteEntry(string optimizerName, string meta) {
             int result = 0;
             try {
-                RegistryKey key = Registry.LocalMachine.OpenSubKey(OptsKey, true);
-                if (key != null) {
-                    key.SetValue(optimizerName, meta);
+                // One subkey an optimizer, one value an entry: what RemoveEntries and RemoveEntry remove.
+                using (RegistryKey key = Registry.LocalMachine.CreateSubKey(string.Format(@"{0}\{1}", OptsKey, optimizerName))) {
+                    key.SetValue(meta, meta);
                     result = 1;
                 }
             }

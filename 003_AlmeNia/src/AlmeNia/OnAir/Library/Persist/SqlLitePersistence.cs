@@ -62,8 +62,8 @@ namespace AlmeNia.OnAir.Library.Persist {
             bool result = false;
             try {
                 string sql = string.Format("SELECT name FROM sqlite_master WHERE type = 'table' AND name = '{0}'", TableName);
-                var cmd = new SQLiteCommand(sql, conn);
-                SQLiteDataReader r = cmd.ExecuteReader();
+                using var cmd = new SQLiteCommand(sql, conn);
+                using SQLiteDataReader r = cmd.ExecuteReader();
                 if (r != null && r.HasRows) {
                     result = true;
                 }
@@ -82,27 +82,27 @@ namespace AlmeNia.OnAir.Library.Persist {
         private void CreateTable() {
             try {
                 string sql = string.Format("CREATE TABLE {0} (Id INTEGER PRIMARY KEY AUTOINCREMENT, Optimizer VARCHAR(64), Meta TEXT)", TableName);
-                DbCommand cmd = conn.CreateCommand();
+                using DbCommand cmd = conn.CreateCommand();
                 cmd.CommandText = sql;
                 cmd.ExecuteNonQuery();
 
                 sql = string.Format("CREATE TABLE {0} (Id INTEGER PRIMARY KEY AUTOINCREMENT, Key VARCHAR(64), Value VARCHAR(64))", SettingsTable);
-                DbCommand cmd2 = conn.CreateCommand();
+                using DbCommand cmd2 = conn.CreateCommand();
                 cmd2.CommandText = sql;
                 cmd2.ExecuteNonQuery();
 
             }
             catch (Exception e) {
-
+                Console.WriteLine(e.Message);
             }
         }
         public Tuple<int, string> ReadEntry(string key) {
             Tuple<int, string> result = null;
             try {
-                SQLiteCommand cmd = conn.CreateCommand();
+                using SQLiteCommand cmd = conn.CreateCommand();
                 cmd.CommandText = string.Format("SELECT Id,Meta FROM {0} WHERE Optimizer=@key", TableName);
                 cmd.Parameters.Add("@key", DbType.String).Value = key;
-                SQLiteDataReader r = cmd.ExecuteReader();
+                using SQLiteDataReader r = cmd.ExecuteReader();
                 if (r != null && r.FieldCount == 2) {
                     if (r.Read()) {
                         int id = r.GetInt32(0);
@@ -120,10 +120,10 @@ namespace AlmeNia.OnAir.Library.Persist {
         public IList<string> ReadEntries(string key) {
             IList<string> result = new List<string>();
             try {
-                SQLiteCommand cmd = conn.CreateCommand();
+                using SQLiteCommand cmd = conn.CreateCommand();
                 cmd.CommandText = string.Format("SELECT Meta FROM {0} WHERE Optimizer=@key", TableName);
                 cmd.Parameters.Add("@key", DbType.String).Value = key;
-                SQLiteDataReader r = cmd.ExecuteReader();
+                using SQLiteDataReader r = cmd.ExecuteReader();
                 if (r != null) {
                     while (r.Read()) {
                         string rkey = r.GetString(0);
@@ -142,7 +142,7 @@ namespace AlmeNia.OnAir.Library.Persist {
         public int UpsertEntry(string optimizerName, string meta) {
             int idValue = -1;
             try {
-                SQLiteCommand cmd = conn.CreateCommand();
+                using SQLiteCommand cmd = conn.CreateCommand();
 
                 Tuple<int, string> existing = ReadEntry(optimizerName);
                 if (existing != null) {
@@ -168,7 +168,7 @@ namespace AlmeNia.OnAir.Library.Persist {
         public int WriteEntry(string optimizerName, string meta) {
             int idValue = -1;
             try {
-                SQLiteCommand cmd = conn.CreateCommand();
+                using SQLiteCommand cmd = conn.CreateCommand();
                 cmd.CommandText = string.Format("INSERT INTO {0}(Optimizer,Meta) VALUES(@optimizer,@meta);SELECT last_insert_rowid()", TableName);
                 cmd.Parameters.Add("@optimizer", DbType.String).Value = optimizerName;
                 cmd.Parameters.Add("@meta", DbType.String).Value = meta;
@@ -183,7 +183,7 @@ namespace AlmeNia.OnAir.Library.Persist {
         public int RemoveEntries(string optimizerName) {
             int result = 0;
             try {
-                SQLiteCommand cmd = conn.CreateCommand();
+                using SQLiteCommand cmd = conn.CreateCommand();
                 cmd.CommandText = string.Format("DELETE FROM {0} WHERE Optimizer=@optName", TableName);
                 cmd.Parameters.Add("@optName", DbType.String).Value = optimizerName;
                 result = cmd.ExecuteNonQuery();
@@ -196,7 +196,7 @@ namespace AlmeNia.OnAir.Library.Persist {
         public int RemoveEntry(int itemId) {
             int result = 0;
             try {
-                SQLiteCommand cmd = conn.CreateCommand();
+                using SQLiteCommand cmd = conn.CreateCommand();
                 cmd.CommandText = string.Format("DELETE FROM {0} WHERE Id=@id", TableName);
                 cmd.Parameters.Add("@id", DbType.Int32).Value = itemId;
                 result = cmd.ExecuteNonQuery();
@@ -220,7 +220,7 @@ namespace AlmeNia.OnAir.Library.Persist {
         public int RemoveEntry(string optName,string meta) {
             int result = 0;
             try {
-                SQLiteCommand cmd = conn.CreateCommand();
+                using SQLiteCommand cmd = conn.CreateCommand();
                 cmd.CommandText = string.Format("DELETE FROM {0} WHERE Optimizer = @opt AND Meta = @meta", TableName);
                 cmd.Parameters.Add("@opt", DbType.String).Value = optName;
                 cmd.Parameters.Add("@meta", DbType.String).Value = meta;
@@ -237,7 +237,7 @@ namespace AlmeNia.OnAir.Library.Persist {
             int result = 0;
             try {
                 string searchKey = prefixKey + "%";
-                SQLiteCommand cmd = conn.CreateCommand();
+                using SQLiteCommand cmd = conn.CreateCommand();
                 cmd.CommandText = string.Format("DELETE FROM {0} WHERE Optimizer LIKE @searchKey", TableName);
                 cmd.Parameters.Add("@searchKey", DbType.String).Value = searchKey;
                 result = cmd.ExecuteNonQuery();
@@ -251,7 +251,7 @@ namespace AlmeNia.OnAir.Library.Persist {
             int result = 0;
             try {
                 string searchKey = prefixKey + "%";
-                SQLiteCommand cmd = conn.CreateCommand();
+                using SQLiteCommand cmd = conn.CreateCommand();
                 cmd.CommandText = "DELETE FROM Settings WHERE Key LIKE @searchKey";
                 cmd.Parameters.Add("@searchKey", DbType.String).Value = searchKey;
                 result = cmd.ExecuteNonQuery();
@@ -264,7 +264,7 @@ namespace AlmeNia.OnAir.Library.Persist {
         public int WriteSetting(string key, string val) {
             int idValue = -1;
             try {
-                SQLiteCommand cmd = conn.CreateCommand();
+                using SQLiteCommand cmd = conn.CreateCommand();
                 cmd.CommandText = "INSERT INTO Settings(Key,Value) VALUES(@key,@value);SELECT last_insert_rowid()";
                 cmd.Parameters.Add("@key", DbType.String).Value = key;
                 cmd.Parameters.Add("@value", DbType.String).Value = val;
@@ -278,7 +278,7 @@ namespace AlmeNia.OnAir.Library.Persist {
         public int UpsertSetting(string key, string val) {
             int idValue = -1;
             try {
-                SQLiteCommand cmd = conn.CreateCommand();
+                using SQLiteCommand cmd = conn.CreateCommand();
 
                 Tuple<int, string> existing = ReadSetting(key);
                 if (existing != null) {
@@ -305,10 +305,10 @@ namespace AlmeNia.OnAir.Library.Persist {
         public Tuple<int, string> ReadSetting(string key) {
             Tuple<int, string> result = null;
             try {
-                SQLiteCommand cmd = conn.CreateCommand();
+                using SQLiteCommand cmd = conn.CreateCommand();
                 cmd.CommandText = "SELECT Id,Value FROM Settings WHERE Key=@key";
                 cmd.Parameters.Add("@key", DbType.String).Value = key;
-                SQLiteDataReader r = cmd.ExecuteReader();
+                using SQLiteDataReader r = cmd.ExecuteReader();
                 if (r != null && r.FieldCount==2) {
                     if (r.Read()) {
                         int oid = r.GetInt32(0);
@@ -326,10 +326,10 @@ namespace AlmeNia.OnAir.Library.Persist {
             IList<string> result = new List<string>();
             try {
                 string searchKey = prefixKey + "%";
-                SQLiteCommand cmd = conn.CreateCommand();
+                using SQLiteCommand cmd = conn.CreateCommand();
                 cmd.CommandText = "SELECT Key FROM Settings WHERE Key LIKE @searchKey";
                 cmd.Parameters.Add("@searchKey", DbType.String).Value = searchKey;
-                SQLiteDataReader r = cmd.ExecuteReader();
+                using SQLiteDataReader r = cmd.ExecuteReader();
                 while (r.Read()) {
                     string key = r.GetString(0);
                     result.Add(key);
@@ -343,7 +343,7 @@ namespace AlmeNia.OnAir.Library.Persist {
         public int RemoveSetting(string key) {
             int result = 0;
             try {
-                SQLiteCommand cmd = conn.CreateCommand();
+                using SQLiteCommand cmd = conn.CreateCommand();
                 cmd.CommandText = "DELETE FROM Settings WHERE Key=@key";
                 cmd.Parameters.AddWithValue("@key", key);
                 result = cmd.ExecuteNonQuery();

@@ -7,9 +7,11 @@
 using JsonRpc.CoreCLR.Client.Interfaces;
 using JsonRpc.CoreCLR.Client.Models;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using Newtonsoft.Json.Serialization;
 using NLog;
 using System;
+using System.IO;
 using System.IO.Pipes;
 using System.Text;
 using System.Threading;
@@ -154,8 +156,6 @@ namespace AlmeNia.OnAir.Library.Rpc
         {
             JsonRpcResponse<T> jsonRpcResponse = null;
 
-            Byte[] pipeBuffer = new Byte[512];
-
             string responseMsg = string.Empty;
             try
             {
@@ -166,12 +166,13 @@ namespace AlmeNia.OnAir.Library.Rpc
                 // result in a task.
                 npClient.Write(tData, 0, tData.Length);
 
-                // One Read takes at most 512 bytes, and only that chunk is decoded and parsed.
-                // Zero bytes, as when the pipe is closed, leaves the response null.
-                int numBytesWritten = npClient.Read(pipeBuffer, 0, pipeBuffer.Length);
-                if(numBytesWritten>0)
+                // The reply is read as one whole JSON value, however many reads of the pipe it
+                // takes, and nothing past it. Zero bytes, as when the pipe is closed, leaves the
+                // response null.
+                var reader = new JsonTextReader(new StreamReader(npClient, Encoding.UTF8, false, 512, true)) { DateParseHandling = DateParseHandling.None };
+                if (reader.Read())
                 {
-                    responseMsg = Encoding.UTF8.GetString(pipeBuffer, 0, numBytesWritten);
+                    responseMsg = JToken.ReadFrom(reader).ToString(Formatting.None);
                     if (!string.IsNullOrEmpty(responseMsg))
                     {
                         jsonRpcResponse = DeserializeResponse<T>(request.Method, responseMsg);

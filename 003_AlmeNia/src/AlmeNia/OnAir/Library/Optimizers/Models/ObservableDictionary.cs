@@ -83,9 +83,10 @@ public class ObservableDictionary<TKey, TValue> : Dictionary<TKey, TValue>, INot
         if (this.TryGetValue(key, out value))
         {
             KeyValuePair<TKey, TValue> oldValue = new KeyValuePair<TKey, TValue>(key, this[key]);
+            int index = this.Keys.ToList().IndexOf(key);
             bool removed = base.Remove(key);
 
-            OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, oldValue, this.Keys.ToList().IndexOf(key)));
+            OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, oldValue, index));
             OnPropertyChanged(new PropertyChangedEventArgs("Count"));
 
             return removed;

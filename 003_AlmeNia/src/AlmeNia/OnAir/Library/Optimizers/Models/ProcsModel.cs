@@ -81,7 +81,7 @@ public class ProcsModel
                 }
 
                 OptHelper.GetWindowThreadProcessId(hWnd, out uint procId); // Get window's process pid        
-                IntPtr hProc = OptHelper.OpenProcess(0x0400, false, procId); // Gets a handle to the process
+                IntPtr hProc = OptHelper.OpenProcess(0x0400 | 0x0010, false, procId); // Gets a handle to the process: 0x0400 query information, 0x0010 vm read
 
                 if (hProc == IntPtr.Zero) // open process has no handle or it is elevated
                 {
