@@ -57,7 +57,7 @@ namespace AlmeNia.OnAir
 
         private readonly Persistence persistence;
 
-        private ManagementEventWatcher startWatch;
+        private ManagementEventWatcher? startWatch;
         private ManagementEventWatcher? stopWatch;
 
         /// <summary>
@@ -104,12 +104,14 @@ namespace AlmeNia.OnAir
             var splashScreen = new Thread(() =>
             {
                 var splash = new SplashScreen();
+                splash.Closed += (s, e) => splash.Dispatcher.InvokeShutdown();
                 splash.Show();
-                Thread.Sleep(2500);
-                splash.Close();
+                new DispatcherTimer(TimeSpan.FromSeconds(2.5), DispatcherPriority.Normal, (s, e) => splash.Close(), splash.Dispatcher);
+                System.Windows.Threading.Dispatcher.Run();
             });
             // WPF windows need a single-threaded apartment, so the splash runs on its own STA
-            // thread, showing for 2.5 seconds while the constructor carries on.
+            // thread, whose dispatcher pumps its messages while it shows for 2.5 seconds and the
+            // constructor carries on.
             splashScreen.SetApartmentState(ApartmentState.STA);
             splashScreen.Start();
 
@@ -399,7 +401,7 @@ namespace AlmeNia.OnAir
             }
 
             ToastNotificationManagerCompat.OnActivated -= ToastNotificationManagerCompat_OnActivated;
-            startWatch.Stop();
+            startWatch?.Stop();
             stopWatch?.Stop();
             optimizer.WaitForEvent(60000);
 
@@ -434,9 +436,9 @@ namespace AlmeNia.OnAir
             }
             catch (Exception ex)
             {
-                // On failure the error goes only to the console and no watcher runs, so no start
-                // prompts will appear.
-                Console.WriteLine("ManagementEventWatcher:" + ex);
+                // On failure the error is logged and the watchers that did not start stay off, so
+                // their prompts will not appear.
+                Log.Error("ManagementEventWatcher:" + ex);
             }
         }
 
@@ -453,9 +455,9 @@ namespace AlmeNia.OnAir
             if (DawModel.DefaultDawProcs.Contains(processName))
             {
                 // The event arrives off the UI thread, so the toast is built through the
-                // dispatcher; the five-second wait runs on the UI thread.
+                // dispatcher; the five-second wait runs before, on the event's thread.
+                Task.Delay(5000).Wait();
                 this.Dispatcher.Invoke(new Action(() => {
-                    Task.Delay(5000).Wait();
                     // Bring our instance to the foreground so notification will show
                     OptHelper.SetForegroundWindow(Process.GetCurrentProcess().MainWindowHandle);
 
@@ -493,8 +495,8 @@ namespace AlmeNia.OnAir
             string? processName = e.NewEvent.Properties["ProcessName"].Value.ToString()!.ToLower();
             if (DawModel.DefaultDawProcs.Contains(processName))
             {
+                Task.Delay(5000).Wait();
                 this.Dispatcher.Invoke(new Action(() => {
-                    Task.Delay(5000).Wait();
                     // Bring our instance to the foreground so notification will show
                     OptHelper.SetForegroundWindow(Process.GetCurrentProcess().MainWindowHandle);
 
@@ -544,7 +546,7 @@ namespace AlmeNia.OnAir
                           .AddAttributionText(OnAir.Properties.Resources.APP_NAME)
                           .AddButton(new ToastButton()
                               .SetContent(OnAir.Properties.Resources.YES)
-                              .AddArgument(YES_STOP_OPTIMIZER)
+                              .AddArgument(YES_ENABLE_OPTIMIZER)
                               .SetBackgroundActivation())
                           .AddButton(new ToastButton()
                               .SetContent(OnAir.Properties.Resources.NO)

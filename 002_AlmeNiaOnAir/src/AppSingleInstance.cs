@@ -16,6 +16,7 @@ namespace AlmeNia.OnAir
     class AppSingleInstance : IDisposable
     {
         Mutex mAppMutex;
+        bool mOwnsMutex;
 
         /// <summary>
         /// Determines whether it is unique instance or not.
@@ -36,7 +37,7 @@ namespace AlmeNia.OnAir
 
             // A timeout of zero returns at once. True means this process now owns the mutex; false
             // means another process already holds it.
-            return mAppMutex.WaitOne(0, false);
+            return mOwnsMutex = mAppMutex.WaitOne(0, false);
         }
 
         #region IDisposable Members
@@ -44,10 +45,10 @@ namespace AlmeNia.OnAir
         public void Dispose()
         {
             // The field is null if no check ran, and it is cleared afterwards, so calling Dispose
-            // again does nothing.
+            // again does nothing. Only the instance that owns the mutex releases it.
             if (mAppMutex != null)
             {
-                mAppMutex.ReleaseMutex();
+                if (mOwnsMutex) mAppMutex.ReleaseMutex();
                 mAppMutex.Close();
                 mAppMutex = null;
             }
