@@ -35,13 +35,15 @@ namespace AlmeNia.Tests
         {
             const string key = @"Software\AlmeNia\OnAir\Optimizers\RTest";
             var reg = new RegistryPersistence();
-            Registry.LocalMachine.DeleteSubKeyTree(@"Software\AlmeNia\OnAir\Optimizers", false);
+            Registry.LocalMachine.DeleteSubKeyTree(@"Software\AlmeNia\OnAir", false);
             Assert.Equal(1, reg.WriteEntry("RTest", "a"));
             Assert.Equal(1, reg.WriteEntry("RTest", "b"));
             Assert.Equal(1, reg.RemoveEntry("RTest", "a"));
             Assert.Equal(new[] { "b" }, Registry.LocalMachine.OpenSubKey(key).GetValueNames());
             Assert.Equal(1, reg.RemoveEntries("RTest"));
             Assert.Null(Registry.LocalMachine.OpenSubKey(key));
+            Assert.Equal(1, reg.UpsertSetting("RTest", "x"));
+            Assert.Equal("x", reg.ReadSetting("RTest").Item2);
         }
 
         [Fact]

@@ -96,7 +96,7 @@ namespace AlmeNia.OnAir.Library.Persist {
         public int WriteSetting(string key, string val) {
             int result = 0;
             try {
-                using (RegistryKey rkey = Registry.LocalMachine.OpenSubKey(SettingsKey, true)) {
+                using (RegistryKey rkey = Registry.LocalMachine.CreateSubKey(SettingsKey)) {
                     rkey.SetValue(key, val);
                     result = 1;
                 }
