@@ -449,8 +449,6 @@ namespace AlmeNia.OnAir
             ManagementBaseObject? mbo = (ManagementBaseObject?)e.NewEvent.Properties["TargetInstance"].Value;
 
             string? processName = mbo!.Properties["Caption"].Value.ToString()!.ToLower();
-            UInt32 id = (UInt32)mbo!.Properties["ProcessId"].Value;
-            UInt32 parent = (UInt32)mbo!.Properties["ParentProcessId"].Value;
 
             if (DawModel.DefaultDawProcs.Contains(processName))
             {

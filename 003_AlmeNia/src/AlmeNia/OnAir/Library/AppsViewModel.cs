@@ -55,8 +55,7 @@ namespace AlmeNia.OnAir.Library
             // each Key and Value go to the DawItem constructor in that order.
             foreach (var i in DawModel.DefaultDawPairs.OrderBy(d => d.Value))
             {
-                var p = new DawItem(i.Key, i.Value);
-                dawProcs.Add(p);
+                dawProcs.Add(new DawItem(i.Key, i.Value));
             }
 
             // The collection is observable, so names added or removed later do update bound lists.

@@ -99,7 +99,7 @@ namespace AlmeNia.OnAir.Library.Optimizers {
                     dkey.Close();
                 }
             }
-            catch (Exception e) {
+            catch (Exception) {
                 return false;
             }
 
@@ -221,7 +221,7 @@ namespace AlmeNia.OnAir.Library.Optimizers {
                 }
                                 
             }
-            catch (Exception e) {
+            catch (Exception) {
                 return false;
             }
 
@@ -296,7 +296,7 @@ namespace AlmeNia.OnAir.Library.Optimizers {
                     dkey.Close();
                 }
             }
-            catch (Exception e) {
+            catch (Exception) {
                 return false;
             }
 

@@ -151,7 +151,6 @@ namespace AlmeNia.OnAir.Library.Optimizers
             QueryProcsProcess();
             procsClosed.Clear();
             var currentProcId = Process.GetCurrentProcess().Id;
-            var isSystem32Folder = Environment.GetFolderPath(Environment.SpecialFolder.System);
             foreach (var rec in ProcessList.Where(r => !r.IsDAW && !appsViewModel.ExclusionProcs.Contains(r.ProcessName) && r.ProcessId != currentProcId))
             {
                 if (rec.IsElevated)

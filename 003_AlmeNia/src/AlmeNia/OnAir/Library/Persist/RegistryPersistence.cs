@@ -25,9 +25,7 @@ namespace AlmeNia.OnAir.Library.Persist {
         }
 
         public int UpsertEntry(string optimizerName, string meta) {
-            int result = 0;
-
-            return result;
+            return 0;
         }
         public int WriteEntry(string optimizerName, string meta) {
             int result = 0;
@@ -38,7 +36,7 @@ namespace AlmeNia.OnAir.Library.Persist {
                     result = 1;
                 }
             }
-            catch (Exception ex) {
+            catch (Exception) {
 
             }
             return result;
@@ -50,7 +48,7 @@ namespace AlmeNia.OnAir.Library.Persist {
                 Registry.LocalMachine.DeleteSubKey(subKey, false);
                 result = 1;
             }
-            catch (Exception ex) {
+            catch (Exception) {
 
             }
             return result;
@@ -77,16 +75,14 @@ namespace AlmeNia.OnAir.Library.Persist {
                     }
                 }
             }
-            catch (Exception ex) {
+            catch (Exception) {
 
             }
             return result;
         }
 
         public int RemovePrefixEntries(string prefixKey) {
-            int count = 0;
-
-            return count;
+            return 0;
         }
 
         public int RemovePrefixSettings(string prefixKey) {

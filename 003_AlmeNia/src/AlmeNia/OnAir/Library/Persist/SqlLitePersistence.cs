@@ -68,7 +68,7 @@ namespace AlmeNia.OnAir.Library.Persist {
                     result = true;
                 }
             }
-            catch (Exception e) {
+            catch (Exception) {
 
             }
             return result;

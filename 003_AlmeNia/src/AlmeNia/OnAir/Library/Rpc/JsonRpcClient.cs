@@ -149,7 +149,7 @@ namespace AlmeNia.OnAir.Library.Rpc
                 jsonRpcResponse = await SendJsonRpcRequestAsync<T>(jsonRpc).ConfigureAwait(false);
             }
 
-            return await Task.FromResult(jsonRpcResponse);
+            return jsonRpcResponse;
         }
 
         private async Task<JsonRpcResponse<T>> SendJsonRpcRequestAsync<T>(JsonRpcRequest request)

@@ -52,7 +52,7 @@ public class ProcsModel
     public ObservableCollection<ProcessRecord> QueryProcsProcess()
     {
         this.processRecords = new ObservableCollection<ProcessRecord>();
-        var res = OptHelper.EnumDesktopWindows(IntPtr.Zero, new OptHelper.EnumWindowsProc(this.DesktopProc), IntPtr.Zero);
+        OptHelper.EnumDesktopWindows(IntPtr.Zero, new OptHelper.EnumWindowsProc(this.DesktopProc), IntPtr.Zero);
         return this.processRecords;
     }
 
@@ -95,8 +95,7 @@ public class ProcsModel
 
                         Task.Run(async () =>
                         {
-                            ProcessRecMarshall epr = await this.GetElevatedAppInfo(hWnd, procId);
-                            elevatedResponse = epr;
+                            elevatedResponse = await this.GetElevatedAppInfo(hWnd, procId);
                             ev.Set();
                         });
 

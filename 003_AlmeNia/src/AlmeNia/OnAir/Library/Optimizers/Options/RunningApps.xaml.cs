@@ -53,7 +53,6 @@ public partial class RunningApps : Window
     {
         InputBox.Visibility = Visibility.Collapsed;
 
-        bool discarded = false;
         string newValue = InputTextBox.Text.ToLower();
         newValue = newValue.Replace(".exe", String.Empty);
         if (!string.IsNullOrWhiteSpace(newValue))
@@ -64,8 +63,7 @@ public partial class RunningApps : Window
             {
                 if (r.ProcName.Equals(procName))
                 {
-                    discarded = true; // record already exists
-                    return;
+                    return; // record already exists
                 }
             }
             optItem.AddExclusionProc(procName);
