@@ -29,7 +29,6 @@ namespace AlmeNia.OnAir
     using System.Windows.Input;
     using System.Windows.Media;
     using System.Windows.Threading;
-    using Console = System.Console;
     using Forms = System.Windows.Forms;
     using Icon = System.Drawing.Icon;
 
@@ -378,14 +377,14 @@ namespace AlmeNia.OnAir
         private bool IsFirstLaunch()
         {
             bool firstLaunch = true;
-            Tuple<int, string>? firstLaunchString = persistence!.ReadSetting(FIRST_LAUNCH);
+            Tuple<int, string>? firstLaunchString = persistence.ReadSetting(FIRST_LAUNCH);
             if (firstLaunchString != null)
             {
                 firstLaunch = false;
             }
             else
             {
-                persistence!.WriteSetting(FIRST_LAUNCH, Boolean.FalseString);
+                persistence.WriteSetting(FIRST_LAUNCH, Boolean.FalseString);
             }
             return firstLaunch;
         }

@@ -24,6 +24,6 @@ namespace AlmeNia.OnAir.Library
             // ConvertBack always throws, so two-way bindings cannot use this converter.
             throw new NotSupportedException();
         }
+        #endregion
     }
-    #endregion
 }

@@ -140,7 +140,7 @@ namespace AlmeNia.OnAir.Library.Optimizers
 
         public override void OptimizerOptionsClick(object sender, object meta)
         {
-            var runningApps = new RunningApps(this) { Owner = (System.Windows.Window)MainWindow.GetMainWindow };
+            var runningApps = new RunningApps(this) { Owner = MainWindow.GetMainWindow };
             runningApps.ShowDialog();
         }
 

@@ -270,7 +270,7 @@ namespace AlmeNia.OnAir.Library.Optimizers
         public override void OptimizerOptionsClick(object sender, object meta)
         {
             Task.WaitAny(loading);
-            var cso = new CloseServicesOptions(this) { Owner = (Window)MainWindow.GetMainWindow };
+            var cso = new CloseServicesOptions(this) { Owner = MainWindow.GetMainWindow };
             cso.ShowDialog();
         }
 

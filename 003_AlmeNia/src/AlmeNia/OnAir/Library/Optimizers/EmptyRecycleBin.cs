@@ -1,5 +1,3 @@
-using AlmeNia.OnAir.Library.Optimizers;
-
 namespace AlmeNia.OnAir.Library.Optimizers
 {
     [OptimizerItem(OptCategory.Actions, true, false)]

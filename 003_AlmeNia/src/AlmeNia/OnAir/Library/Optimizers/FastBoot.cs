@@ -1,4 +1,3 @@
-using AlmeNia.OnAir.Library.Optimizers;
 using System.Threading.Tasks;
 
 namespace AlmeNia.OnAir.Library.Optimizers

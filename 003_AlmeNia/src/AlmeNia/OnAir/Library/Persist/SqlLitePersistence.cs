@@ -150,7 +150,7 @@ namespace AlmeNia.OnAir.Library.Persist {
                     cmd.Parameters.Add("@id", DbType.Int32).Value = existing.Item1;
                     cmd.Parameters.Add("@meta", DbType.String).Value = meta;
                     if (cmd.ExecuteNonQuery() != 0) {
-                        idValue = Convert.ToInt32(existing.Item1);
+                        idValue = existing.Item1;
                     }
                 }
                 else {

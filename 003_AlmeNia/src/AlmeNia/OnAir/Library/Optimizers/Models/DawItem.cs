@@ -1,5 +1,3 @@
-using AlmeNia.OnAir.Library.Optimizers;
-
 namespace AlmeNia.OnAir.Library.Optimizers.Models;
 
 public class DawItem : Item

@@ -85,7 +85,7 @@ public class ProcsModel
 
                 if (hProc == IntPtr.Zero) // open process has no handle or it is elevated
                 {
-                    ProcessRecMarshall? elevatedResponse = null;
+                    ProcessRecMarshall elevatedResponse = null;
                     int dwError = OptHelper.GetLastError();
                     if (dwError == OptHelper.ACCESS_DENIED) // elevated process
                     {
@@ -118,7 +118,7 @@ public class ProcsModel
                                     FullPath = elevatedResponse.FullPath,
                                     FriendlyName = elevatedResponse.FriendlyName,
                                     IsUwp = elevatedResponse.IsUwp,
-                                    IsDAW = DawModel.DefaultDawProcs.FindIndex(x => x.Equals(lowerProcName)) == -1 ? false : true,
+                                    IsDAW = DawModel.DefaultDawProcs.FindIndex(x => x.Equals(lowerProcName)) != -1,
                                     IsElevated = true
                                 };
 
@@ -158,7 +158,7 @@ public class ProcsModel
                                 FullPath = fullName,
                                 FriendlyName = fileDesc,
                                 IsUwp = isUWP,
-                                IsDAW = DawModel.DefaultDawProcs.FindIndex(x => x.Equals(lowerProcName)) == -1 ? false : true,
+                                IsDAW = DawModel.DefaultDawProcs.FindIndex(x => x.Equals(lowerProcName)) != -1,
                                 IsElevated = false
                             };
 
