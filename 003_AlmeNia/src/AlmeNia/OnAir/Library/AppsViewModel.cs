@@ -33,9 +33,9 @@ namespace AlmeNia.OnAir.Library
             DawMenuItem = new MenuItem
             {
                 Title = Resources.DAWS_EXCL,
-                Name = $"DawSubMenu_",
+                Name = DawModel.Daw_SubMenu,
                 HasOptions = false,
-                HelpText = $"3"
+                HelpText = "3"
             };
             // The entry is added after assigning the property, so the property and the menu list
             // hold the same MenuItem instance.
@@ -44,9 +44,9 @@ namespace AlmeNia.OnAir.Library
             ProcsExclusionMenuItem = new MenuItem
             {
                 Title = Resources.MORE_OPTS,
-                Name = $"MoreOptions_",
+                Name = DawModel.More_Options,
                 HasOptions = false,
-                HelpText = $"4"
+                HelpText = "4"
             };
             appsMenu.Add(ProcsExclusionMenuItem);
 

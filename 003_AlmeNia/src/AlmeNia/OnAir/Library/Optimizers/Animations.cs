@@ -11,7 +11,7 @@ namespace AlmeNia.OnAir.Library.Optimizers {
         const int WINDOWS_DECIDE_VALUE = 0;
         const int CUSTOM_VALUE = 3;
 
-        int previousFxValue = 0;
+        int previousFxValue = WINDOWS_DECIDE_VALUE;
         
         bool previousClientAnimationAreaValue = true;
         bool previousUiEffectsValue = true;
@@ -19,7 +19,7 @@ namespace AlmeNia.OnAir.Library.Optimizers {
         const string AdvancedKey = @"Software\Microsoft\Windows\CurrentVersion\Explorer\Advanced";
         const string WindowMetricsKey = @"Control Panel\Desktop\WindowMetrics";
         const string MinMaxValue = "MinAnimate";
-        string previousMinMaxValue = "1";
+        string previousMinMaxValue = ON_STR;
 
         readonly string[] AdvValues = new string[] {
             "TaskbarAnimations", "DisablePreviewDesktop", "IconsOnly","ListviewAlphaSelect","ListviewShadow"
@@ -34,8 +34,8 @@ namespace AlmeNia.OnAir.Library.Optimizers {
         const string DWMKey = @"SOFTWARE\Microsoft\Windows\DWM";
         const string AeroPeekValue = "EnableAeroPeek";
 
-        int previousAeroPeekValue = 1;
-        string previousDragFullValue = "1";
+        int previousAeroPeekValue = ON_INT;
+        string previousDragFullValue = ON_STR;
         const string OFF_STR = "0",ON_STR = "1";
         const int OFF_INT = 0, ON_INT = 1;
 
@@ -212,7 +212,7 @@ namespace AlmeNia.OnAir.Library.Optimizers {
                         previousDragFullValue = oval.ToString();
                     }
                     else {
-                        previousDragFullValue = "1";
+                        previousDragFullValue = ON_STR;
                     }
                     
                     dkey.SetValue(DragFullWindowsValue, OFF_STR);

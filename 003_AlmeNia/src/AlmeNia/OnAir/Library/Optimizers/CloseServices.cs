@@ -146,7 +146,7 @@ namespace AlmeNia.OnAir.Library.Optimizers
             var success = ToggleServices(true);
             if (success)
             {
-                Persistence.RemoveEntries("CloseServices");
+                Persistence.RemoveEntries(Name);
             }
             return success;
         }
