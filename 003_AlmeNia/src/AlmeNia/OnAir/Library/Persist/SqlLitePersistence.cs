@@ -106,8 +106,8 @@ namespace AlmeNia.OnAir.Library.Persist {
                 if (r != null && r.FieldCount == 2) {
                     if (r.Read()) {
                         int id = r.GetInt32(0);
-                        string rkey = r.GetString(1);
-                        result = new Tuple<int, string>(id, rkey);
+                        string meta = r.GetString(1);
+                        result = new Tuple<int, string>(id, meta);
                     }
                 }
             }
@@ -126,8 +126,8 @@ namespace AlmeNia.OnAir.Library.Persist {
                 using SQLiteDataReader r = cmd.ExecuteReader();
                 if (r != null) {
                     while (r.Read()) {
-                        string rkey = r.GetString(0);
-                        result.Add(rkey);
+                        string meta = r.GetString(0);
+                        result.Add(meta);
                     }
                 }
             }

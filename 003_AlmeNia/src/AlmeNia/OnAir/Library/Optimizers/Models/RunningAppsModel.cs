@@ -19,13 +19,13 @@ namespace AlmeNia.OnAir.Library.Optimizers.Models
         {
         }
 
-        public void GetRunningProgramsWithExclusions(ObservableCollection<AppRecord> exlusionsProcs,
+        public void GetRunningProgramsWithExclusions(ObservableCollection<AppRecord> exclusionOptions,
             ObservableCollection<string> procsExcluded)
         {
 
-            if (exlusionsProcs.Count > 0)
+            if (exclusionOptions.Count > 0)
             {
-                exlusionsProcs.Clear();
+                exclusionOptions.Clear();
             }
 
             var procsModel = new ProcsModel();
@@ -39,20 +39,20 @@ namespace AlmeNia.OnAir.Library.Optimizers.Models
                     continue;
                 }        
 
-                var boolResult = procsExcluded.FirstOrDefault(x => x.Equals(procLower)) != null;
+                var isExcluded = procsExcluded.FirstOrDefault(x => x.Equals(procLower)) != null;
 
-                exlusionsProcs.Add(new AppRecord()
+                exclusionOptions.Add(new AppRecord()
                 {
                     FriendlyName = string.IsNullOrEmpty(proc.FriendlyName) ? procLower : proc.FriendlyName,
                     ProcName = procLower,
-                    IsChecked = boolResult
+                    IsChecked = isExcluded
                 });
             }
 
-            MySort(exlusionsProcs);
+            SortByProcName(exclusionOptions);
         }
 
-        public static void MySort(ObservableCollection<AppRecord> observableCollection)
+        public static void SortByProcName(ObservableCollection<AppRecord> observableCollection)
         {
             List<AppRecord> sortedList = observableCollection.OrderBy(x => x.ProcName).ToList();
             observableCollection.Clear();
